@@ -58,7 +58,8 @@ namespace debugunlocker
 
         public static void Drag(float x1, float y1, float x2, float y2, int frames, int button = 0)
         {
-            EngineHost.MouseMove(x1, y1); EngineHost.MouseButton(button, true); Frames(1);
+            // The mouse comes to the start a frame before the press, as a hand does.
+            EngineHost.MouseMove(x1, y1); Frames(1); EngineHost.MouseButton(button, true); Frames(1);
             for (int i = 1; i <= frames; i++) { EngineHost.MouseMove(x1 + (x2 - x1) * i / frames, y1 + (y2 - y1) * i / frames); Frames(1); }
             EngineHost.MouseButton(button, false); Frames(1);
         }
@@ -102,7 +103,7 @@ namespace debugunlocker
                 case "click": return Click(arg) ? null : "no control: " + arg;
                 case "rclick": Click(n[0], n[1], 1); return null;
                 case "drag": case "rdrag": Drag(n[0], n[1], n[2], n[3], n.Length > 4 ? (int)n[4] : 10, cmd == "rdrag" ? 1 : 0); return null;
-                case "type": Type(arg); return null;
+                case "type": Type(arg.Replace("\\b", "\b")); return null;
                 case "scroll": Scroll(n[0]); return null;
                 case "frames": Frames((int)n[0]); return null;
                 case "gui": return Gui();

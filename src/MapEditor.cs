@@ -438,9 +438,10 @@ namespace debugunlocker
                         if (_dragPlane.Raycast(ray3, out float enter))
                         {
                             // Subtracting the grab offset stops the object jumping so that its
-                            // pivot sits under the cursor.
+                            // pivot sits under the cursor. Move measures the slide from the grab
+                            // position it is added to; Resize from the unmoved pivot.
                             Vector3 hitPoint = ray3.GetPoint(enter) - _dragHitOffset;
-                            float slide = Vector3.Dot(hitPoint - target.transform.position, tAxis);
+                            float slide = Vector3.Dot(hitPoint - (_mode == ToolMode.Move ? _dragStartVal : target.transform.position), tAxis);
                             if (_mode == ToolMode.Move) target.transform.position = _dragStartVal + tAxis * slide;
                             else
                             {

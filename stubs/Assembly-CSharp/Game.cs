@@ -24,7 +24,7 @@ namespace Game
         // What the game does on start: its build list, its bundle beside a plain file, then the level.
         public static void Run()
         {
-            EngineHost.AddScene("Boot", () => new GameObject("BootLoader"));
+            EngineHost.AddScene("Boot", () => Prop(PrimitiveType.Quad, "BootLogo", null, Vector3.zero, Vector3.one, 0));
             EngineHost.AddScene("House", House);
             EngineHost.AddScene("Garden", Garden);
             string dir = Application.streamingAssetsPath; Directory.CreateDirectory(dir);
