@@ -46,10 +46,10 @@ namespace debugunlocker
         }
 
         // Clicks the middle of the last frame's control with this text, or else the first that
-        // contains it.
+        // contains it; buttons before text fields.
         public static bool Click(string text)
         {
-            var controls = EngineHost.Controls.Where(c => c.kind == "Button" || c.kind == "TextField").ToList();
+            var controls = EngineHost.Controls.Where(c => c.kind == "Button").Concat(EngineHost.Controls.Where(c => c.kind == "TextField")).ToList();
             var hit = controls.FirstOrDefault(c => c.text == text) ?? controls.FirstOrDefault(c => c.text.Contains(text));
             if (hit == null) return false;
             Click(hit.rect.x + hit.rect.width / 2, Screen.height - (hit.rect.y + hit.rect.height / 2));
