@@ -51,6 +51,7 @@ namespace debugunlocker.Tests
             GameHost.Frames(1);
             var busy = EngineHost.Controls.Single(c => c.text == "Loading All Levels & Bundles...");
             Assert.False(busy.enabled);
+            Click("Loading All Levels & Bundles...");
             for (int i = 0; i < 20 && !Shows("Loaded all assets"); i++) GameHost.Frames(1);
 
             // Garden: Grass, Trunk, Leaves, Rock, Fence (its Crate is known); the bundle: Lamp, LampShade, Chair.

@@ -16,6 +16,9 @@ namespace debugunlocker.Tests
             Assert.True(Cursor.visible);
             Assert.Equal(new[] { "Directional Light", "Door", "DoorFrame", "[3] Environment", "GameManager", "Main Camera", "PlayerCannon" }, Rows());
             Assert.True(Shows("[Root] 9 items."));
+            EngineHost.MouseMove(200, 900 - 180); // over the list
+            GameHost.Scroll(48);
+            Assert.Equal(new[] { "DoorFrame", "[3] Environment", "GameManager", "Main Camera", "PlayerCannon", "[1] PlayerRig", "[2] Room_Hall" }, Rows());
 
             new GameObject("ANewRoot");
             Click("Refresh");
