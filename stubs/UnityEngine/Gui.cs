@@ -20,7 +20,6 @@ namespace UnityEngine
     {
         public static float timeScale { get; set; } = 1f;
         public static float unscaledDeltaTime { get; internal set; }
-        public static float deltaTime => unscaledDeltaTime * timeScale;
         public static int frameCount { get; internal set; }
     }
 

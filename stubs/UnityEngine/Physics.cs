@@ -10,7 +10,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point; public float distance; public Collider collider;
+        public float distance; public Collider collider;
         public Transform transform => collider != null ? collider.transform : null;
     }
 
@@ -30,7 +30,7 @@ namespace UnityEngine
             foreach (var c in Object.FindObjectsByType<Collider>(FindObjectsSortMode.None))
             {
                 if (!c.enabled || (c.isTrigger && !triggers) || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-                if (c.bounds.IntersectRay(ray, out float d) && d >= 0 && d <= maxDistance) hits.Add(new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) });
+                if (c.bounds.IntersectRay(ray, out float d) && d >= 0 && d <= maxDistance) hits.Add(new RaycastHit { collider = c, distance = d });
             }
             return hits.ToArray();
         }

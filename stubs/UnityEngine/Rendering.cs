@@ -47,7 +47,6 @@ namespace UnityEngine
         int[] m_Triangles = new int[0];
         public Bounds bounds { get; set; }
         public Vector3[] vertices { get => (Vector3[])m_Vertices.Clone(); set { m_Vertices = (Vector3[])value.Clone(); RecalculateBounds(); } }
-        public int[] triangles { get => (int[])m_Triangles.Clone(); set => m_Triangles = (int[])value.Clone(); }
         public void SetVertices(List<Vector3> inVertices) => vertices = inVertices.ToArray();
         public void SetTriangles(List<int> inTriangles, int submesh) => m_Triangles = inTriangles.ToArray();
         public void RecalculateBounds()
@@ -57,13 +56,12 @@ namespace UnityEngine
         }
         // Normals serve only shading, which this stand-in doesn't do.
         public void RecalculateNormals() { }
-        internal override Object Copy(Transform parent) { var m = new Mesh { m_Vertices = vertices, m_Triangles = triangles, bounds = bounds }; return m; }
+        internal override Object Copy(Transform parent) { var m = new Mesh { m_Vertices = vertices, m_Triangles = (int[])m_Triangles.Clone(), bounds = bounds }; return m; }
     }
 
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public class Renderer : Component

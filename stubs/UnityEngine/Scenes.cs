@@ -28,17 +28,14 @@ namespace UnityEngine
         public AssetBundle assetBundle { get; internal set; }
     }
 
-    public class AssetBundleRequest : AsyncOperation
-    {
-        public Object[] allAssets { get; internal set; }
-    }
+    public class AssetBundleRequest : AsyncOperation { }
 
     public class AssetBundle : Object
     {
         // Files that the game ships as bundles, by full path, with the code that makes their assets.
         internal static Dictionary<string, Action> s_Files = new Dictionary<string, Action>();
         internal static HashSet<string> s_Open = new HashSet<string>();
-        Action m_Make; Object[] m_Assets;
+        Action m_Make; bool m_Made;
 
         // Any other file, or a bundle already open, gives a null assetBundle, as in Unity.
         public static AssetBundleCreateRequest LoadFromFileAsync(string path)
@@ -58,13 +55,9 @@ namespace UnityEngine
             var req = new AssetBundleRequest();
             req.m_Action = () =>
             {
-                if (m_Assets == null)
-                {
-                    int before = s_Live.Count; var prev = SceneManager.s_Target; SceneManager.s_Target = SceneManager.s_Assets;
-                    try { m_Make(); } finally { SceneManager.s_Target = prev; }
-                    m_Assets = s_Live.Skip(before).OfType<GameObject>().Where(g => g.transform.parent == null).ToArray();
-                }
-                req.allAssets = m_Assets.OfType<T>().ToArray();
+                if (m_Made) return;
+                m_Made = true; var prev = SceneManager.s_Target; SceneManager.s_Target = SceneManager.s_Assets;
+                try { m_Make(); } finally { SceneManager.s_Target = prev; }
             };
             return req;
         }
