@@ -48,13 +48,14 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target is Component c ? c.gameObject : target as GameObject;
+            GameObject go = GameObjectOf(target);
             if (go != null) go.transform.root.gameObject.m_Scene = SceneManager.s_DontDestroy;
         }
 
+        static GameObject GameObjectOf(Object o) => o is Component c ? c.gameObject : o as GameObject;
         internal static bool InLoadedScene(Object o)
         {
-            GameObject go = o is Component c ? c.gameObject : o as GameObject;
+            GameObject go = GameObjectOf(o);
             return go != null && go.activeInHierarchy && go.scene.isLoaded;
         }
         public static T[] FindObjectsByType<T>(FindObjectsSortMode mode) where T : Object => s_Live.OfType<T>().Where(o => !o.m_Dead && InLoadedScene(o)).ToArray();
@@ -276,9 +277,10 @@ namespace UnityEngine
     {
         static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
         internal List<Coroutine> m_Coroutines = new List<Coroutine>();
-        bool m_Awoken;
+        bool m_Awoken; int? m_Order;
 
-        internal int ExecutionOrder => GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
+        // Read once: the loop sorts the scripts by it every frame.
+        internal int ExecutionOrder => m_Order ??= GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0;
 
         // The first part of a coroutine runs at once, as in Unity.
         public Coroutine StartCoroutine(IEnumerator routine)

@@ -55,9 +55,7 @@ namespace UnityEngine
             var req = new AssetBundleRequest();
             req.m_Action = () =>
             {
-                if (m_Made) return;
-                m_Made = true; var prev = SceneManager.s_Target; SceneManager.s_Target = SceneManager.s_Assets;
-                try { m_Make(); } finally { SceneManager.s_Target = prev; }
+                if (!m_Made) { m_Made = true; SceneManager.Fill(SceneManager.s_Assets, m_Make); }
             };
             return req;
         }
@@ -120,8 +118,14 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single) foreach (var s in s_Loaded.ToArray()) Unload(s);
             var data = new SceneData(name, true); s_Loaded.Add(data);
             if (mode == LoadSceneMode.Single || s_Active == null) s_Active = data;
-            var prev = s_Target; s_Target = data;
-            try { entry.fill(); } finally { s_Target = prev; }
+            Fill(data, entry.fill);
+        }
+
+        // Runs the game's code with the objects it makes going into this scene.
+        internal static void Fill(SceneData scene, Action fill)
+        {
+            var prev = s_Target; s_Target = scene;
+            try { fill(); } finally { s_Target = prev; }
         }
 
         // Unloading destroys the scene's objects.
