@@ -69,6 +69,9 @@ namespace debugunlocker
 
         public static string Gui() => string.Join("\n", EngineHost.Controls);
 
+        // What GL drew in the last frame: the count, then each line's two ends.
+        public static string Lines() => string.Join("\n", EngineHost.Lines.Select(l => l.from + " " + l.to).Prepend(EngineHost.Lines.Count.ToString()));
+
         // Every object of the loaded scenes whose path contains the filter.
         public static string Objects(string filter = "")
         {
@@ -85,7 +88,7 @@ namespace debugunlocker
 
         // One line of the user's input: press/hold/release KEY, move X Y, click X Y, rclick X Y,
         // click TEXT, drag X1 Y1 X2 Y2 [FRAMES], rdrag ..., type TEXT, scroll PIXELS, frames N,
-        // gui, objects [FILTER]. Returns what it shows, or null.
+        // gui, lines, objects [FILTER]. Returns what it shows, or null.
         public static string Execute(string line)
         {
             string[] parts = line.Trim().Split(new[] { ' ' }, 2);
@@ -107,6 +110,7 @@ namespace debugunlocker
                 case "scroll": Scroll(n[0]); return null;
                 case "frames": Frames((int)n[0]); return null;
                 case "gui": return Gui();
+                case "lines": return Lines();
                 case "objects": return Objects(arg);
                 default: return "unknown command: " + cmd;
             }
