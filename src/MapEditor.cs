@@ -228,7 +228,7 @@ namespace debugunlocker
         /// freezes the game. Closing bakes scale into meshes, resumes physics and respawns the
         /// player.
         /// </summary>
-        private void SetEditorOpen(bool open)
+        internal void SetEditorOpen(bool open)
         {
             // Resetting _dragAxis ensures a drag never continues across an open or close.
             IsOpen = open; _dragAxis = -1;
@@ -272,7 +272,8 @@ namespace debugunlocker
             }
             else
             {
-                _showMapList = false;
+                // The asset spawner draws only inside the editor, so it closes with it.
+                _showMapList = false; PrefabSpawner.IsOpen = false;
                 _moveGizmoRoot.SetActive(false); _rotGizmoRoot.SetActive(false);
                 if (_playerStartObj != null) _playerStartObj.SetActive(false);
                 
@@ -292,6 +293,9 @@ namespace debugunlocker
                     // Instantiate copies the mesh, so shared primitive meshes used by other
                     // objects are left untouched.
                     Mesh dm = Instantiate(mf.sharedMesh);
+                    // The scale baked so far is kept per mesh, so SaveMap still writes the full
+                    // size. A clone shares its source's mesh, and so its record.
+                    _bakedScale[dm] = Vector3.Scale(sc, _bakedScale.TryGetValue(mf.sharedMesh, out Vector3 baked) ? baked : Vector3.one);
                     var verts = dm.vertices.ToList();
                     // Example: with scale (3, 0.3, 3), vertex (0.5, 0.5, 0.5) becomes (1.5, 0.15,
                     // 1.5).
@@ -407,7 +411,7 @@ namespace debugunlocker
             Vector3 mScreen = GetMouseScreenPos(mouse);
 
             // Releasing the button always ends any drag.
-            if (!lmbHeld) { _dragAxis = -1; }
+            if (!lmbHeld) { _dragAxis = -1; _playerLifted = false; }
             else
             {
                 var target = Plugin.SelectedObject;
@@ -449,11 +453,11 @@ namespace debugunlocker
                                 if (playerObj != null)
                                 {
                                     // The player is unparented, kept at unit scale and nudged up
-                                    // 0.25, so resizing a platform it stands on neither stretches
-                                    // it nor traps it inside.
+                                    // 0.25 once per drag, so resizing a platform it stands on
+                                    // neither stretches it nor traps it inside.
                                     if (playerObj.transform.parent != null) playerObj.transform.SetParent(null, true);
                                     playerObj.transform.localScale = Vector3.one;             
-                                    playerObj.transform.position += Vector3.up * 0.25f;
+                                    if (!_playerLifted) { playerObj.transform.position += Vector3.up * 0.25f; _playerLifted = true; }
                                 }
                                 // Each axis is floored at 0.05 so a drag cannot collapse or invert
                                 // the object.
@@ -756,6 +760,9 @@ namespace debugunlocker
                     int shp = go.name.Contains("Cylinder") || go.name.Contains("Checkpoint") ? 2 : (go.name.Contains("Sphere") ? 0 : 3);
 
                     Vector3 pos = go.transform.position; Quaternion rot = go.transform.rotation; Vector3 scl = go.transform.localScale;
+                    // Scale baked into the mesh on resume counts in, so a loaded object gets its
+                    // size back.
+                    var smf = go.GetComponent<MeshFilter>(); if (smf != null && smf.sharedMesh != null && _bakedScale.TryGetValue(smf.sharedMesh, out Vector3 baked)) scl = Vector3.Scale(scl, baked);
                     // Only the first renderer's colour is saved. Reading .material gives that
                     // renderer its own material instance.
                     Color col = go.GetComponentInChildren<Renderer>() != null ? go.GetComponentInChildren<Renderer>().material.color : Color.white;
@@ -931,9 +938,11 @@ namespace debugunlocker
         private GameObject _playerStartObj;
         private List<Transform> _gizmoAxes = new List<Transform>(), _gizmoTips = new List<Transform>(), _rotRings = new List<Transform>();
         private int _dragAxis = -1;
+        private bool _playerLifted = false;
         private Plane _dragPlane;
         private Vector3 _dragHitOffset;
         private List<Collider> _cachedColliders = new List<Collider>();
+        private Dictionary<Mesh, Vector3> _bakedScale = new Dictionary<Mesh, Vector3>();
         private static Shader _cachedLitShader = null;
         private Vector3 _defaultSpawnPos; private Quaternion _defaultSpawnRot;
 

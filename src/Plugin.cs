@@ -150,7 +150,7 @@ namespace debugunlocker
         private void ToggleBrowser(bool open)
         {
             ShowBrowserGui = open;
-            if (open) MapEditor.IsOpen = false; // Close Map Editor so GUIs don't stack!
+            if (open && MapEditor.IsOpen) GetComponent<MapEditor>().SetEditorOpen(false); // Close Map Editor so GUIs don't stack!
             SetPauseState(open);
             if (open) RefreshGroups();
         }

@@ -30,6 +30,17 @@ namespace debugunlocker.Tests
             Assert.Equal(0.5f, Time.timeScale);
             Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
             Assert.Empty(Rows());
+
+            // F9 over the editor and its asset browser closes both, so the game plays once F9
+            // closes.
+            GameHost.Press("F12");
+            Click("+ Game Assets");
+            GameHost.Press("F9");
+            GameHost.Press("F9");
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+            Assert.Equal(SimulationMode.FixedUpdate, Physics.simulationMode);
+            Assert.Null(GameObject.Find("MapEditor_FreeCam"));
         }
 
         [Fact]

@@ -24,8 +24,10 @@ namespace debugunlocker.Tests
 
             var cube = Spawn("+ Cube");
             var start = Spawn("+ Player Start").transform.position;
+            Click("+ Game Assets");
             GameHost.Press("F12");
             Assert.Equal(1f, Time.timeScale);
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
             Assert.Equal(SimulationMode.FixedUpdate, Physics.simulationMode);
             Assert.Null(GameObject.Find("MapEditor_FreeCam"));
             Assert.Equal(Vector3.one, cube.transform.localScale);
@@ -126,7 +128,9 @@ namespace debugunlocker.Tests
             Click("Resize");
             GameHost.Frames(1);
             (x, y) = ScreenOf(t.position + Vector3.right * 1.85f * 0.96f);
+            float playerY = Player.transform.position.y;
             GameHost.Drag(x, y, x + 100, y, 5);
+            Assert.Equal(playerY + 0.25f, Player.transform.position.y, 4);
             Vector3 s = t.localScale;
             Assert.True(s.x > 3.5f);
             Assert.Equal(0.3f, s.y, 4); Assert.Equal(3f, s.z, 4);

@@ -27,6 +27,9 @@ namespace debugunlocker.Tests
             var spear = Spawn("+ Spear");
             ClickOn(GameObject.Find("Crate").transform.position);
             var crates = Spawn("Clone");
+            // Resuming and editing again bakes the scale into the meshes.
+            GameHost.Press("F12");
+            GameHost.Press("F12");
             NameMap(name);
             Click("Save Map");
             GameHost.Frames(1);
