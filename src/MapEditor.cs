@@ -415,7 +415,7 @@ namespace debugunlocker
             else
             {
                 var target = Plugin.SelectedObject;
-                Ray ray3 = cam.ScreenPointToRay(mScreen);
+                Ray ray = cam.ScreenPointToRay(mScreen);
                 List<Vector3> locAxes = new List<Vector3> { Vector3.right, Vector3.up, Vector3.forward };
 
                 if (_dragAxis >= 0 && target != null)
@@ -425,9 +425,9 @@ namespace debugunlocker
                         // Rotation uses world axes, because the ring gizmo is shown unrotated (see
                         // UpdateGizmoTransform).
                         Vector3 spinAxis = locAxes[_dragAxis];
-                        if (_dragPlane.Raycast(ray3, out float rot2))
+                        if (_dragPlane.Raycast(ray, out float enter))
                         {
-                            Vector3 curDir = (ray3.GetPoint(rot2) - target.transform.position).normalized;
+                            Vector3 curDir = (ray.GetPoint(enter) - target.transform.position).normalized;
                             float delta = Vector3.SignedAngle(_dragStartDir, curDir, spinAxis);
                             // Rotation is applied relative to the pose captured at grab time, so
                             // there is no cumulative drift across frames.
@@ -439,12 +439,12 @@ namespace debugunlocker
                         // Resize slides along the object's own axis and Move slides along the
                         // world axis, matching how the gizmo is oriented in each mode.
                         Vector3 tAxis = _mode == ToolMode.Resize ? target.transform.TransformDirection(locAxes[_dragAxis]) : locAxes[_dragAxis];
-                        if (_dragPlane.Raycast(ray3, out float enter))
+                        if (_dragPlane.Raycast(ray, out float enter))
                         {
                             // Subtracting the grab offset stops the object jumping so that its
                             // pivot sits under the cursor. Move measures the slide from the grab
                             // position it is added to; Resize from the unmoved pivot.
-                            Vector3 hitPoint = ray3.GetPoint(enter) - _dragHitOffset;
+                            Vector3 hitPoint = ray.GetPoint(enter) - _dragHitOffset;
                             float slide = Vector3.Dot(hitPoint - (_mode == ToolMode.Move ? _dragStartVal : target.transform.position), tAxis);
                             if (_mode == ToolMode.Move) target.transform.position = _dragStartVal + tAxis * slide;
                             else
@@ -485,21 +485,21 @@ namespace debugunlocker
 
                     if (target != null)
                     {
-                        var rings = _mode == ToolMode.Rotate ? _rotRings : _gizmoAxes;
+                        var handles = _mode == ToolMode.Rotate ? _rotRings : _gizmoAxes;
                         // Hits are sorted nearest first, and triggers are included because gizmo
                         // colliders may be hit either way. The first hit under any axis's handle
                         // starts the drag.
-                        foreach (var h in Physics.RaycastAll(ray3, 500f, -1, QueryTriggerInteraction.Collide).OrderBy(h => h.distance))
+                        foreach (var h in Physics.RaycastAll(ray, 500f, -1, QueryTriggerInteraction.Collide).OrderBy(h => h.distance))
                         {
                             foreach (int i in Enumerable.Range(0, 3))
                             {
-                                if (h.transform.IsChildOf(rings[i]))
+                                if (h.transform.IsChildOf(handles[i]))
                                 {
                                     _dragAxis = i;
                                     // In Rotate mode the drag plane is perpendicular to the spin
                                     // axis through the pivot. The start direction is measured on
                                     // that plane.
-                                    if (_mode == ToolMode.Rotate) { _dragStartRot = target.transform.rotation; _dragPlane = new Plane(locAxes[i], target.transform.position); _dragPlane.Raycast(ray3, out float en); _dragStartDir = (ray3.GetPoint(en) - target.transform.position).normalized; }
+                                    if (_mode == ToolMode.Rotate) { _dragStartRot = target.transform.rotation; _dragPlane = new Plane(locAxes[i], target.transform.position); _dragPlane.Raycast(ray, out float en); _dragStartDir = (ray.GetPoint(en) - target.transform.position).normalized; }
                                     else
                                     {
                                         _dragStartVal = _mode == ToolMode.Move ? target.transform.position : target.transform.localScale;
@@ -512,7 +512,7 @@ namespace debugunlocker
                                         // zero, and a camera-facing plane is used instead.
                                         if (pNormal.sqrMagnitude == 0) pNormal = -cam.transform.forward;
                                         _dragPlane = new Plane(pNormal, target.transform.position);
-                                        _dragPlane.Raycast(ray3, out float en); _dragHitOffset = ray3.GetPoint(en) - target.transform.position;
+                                        _dragPlane.Raycast(ray, out float en); _dragHitOffset = ray.GetPoint(en) - target.transform.position;
                                     }
                                     return;
                                 }
@@ -522,7 +522,7 @@ namespace debugunlocker
 
                     // Gizmo parts are excluded, so a click that misses the handles selects a scene
                     // object instead.
-                    var hit = Physics.RaycastAll(ray3, 500f, -1, QueryTriggerInteraction.Collide).Where(h => !h.transform.IsChildOf(_moveGizmoRoot.transform) && !h.transform.IsChildOf(_rotGizmoRoot.transform)).OrderBy(h => h.distance).FirstOrDefault();
+                    var hit = Physics.RaycastAll(ray, 500f, -1, QueryTriggerInteraction.Collide).Where(h => !h.transform.IsChildOf(_moveGizmoRoot.transform) && !h.transform.IsChildOf(_rotGizmoRoot.transform)).OrderBy(h => h.distance).FirstOrDefault();
                     if (hit.collider != null)
                     {
                         var selGO = hit.collider.gameObject;
@@ -551,7 +551,7 @@ namespace debugunlocker
                             bool isSpawn = n.StartsWith("Solid") || n == "PlayerStart" || n.EndsWith("_Spawned") || n.EndsWith("_Clone");
                             if (!isSpawn) continue;
                             
-                            if (r.bounds.IntersectRay(ray3, out float d) && d >= 0 && d < distMin) { distMin = d; closest = r.gameObject; }
+                            if (r.bounds.IntersectRay(ray, out float d) && d >= 0 && d < distMin) { distMin = d; closest = r.gameObject; }
                         }
                         if (closest != null) { Plugin.SelectedObject = closest; _status = "Selected: " + closest.name; }
                         else { Plugin.SelectedObject = null; _status = "Deselected (Click Resume or F12 to play)."; }
@@ -617,7 +617,7 @@ namespace debugunlocker
             GUI.backgroundColor = Color.white;
             if (GUI.Button(new Rect(628, 8, 88, 26), "+ Player Start")) PlacePlayerStart();
             if (GUI.Button(new Rect(720, 8, 88, 26), "+ Checkpoint")) PlaceCheckpoint();
-            if (GUI.Button(new Rect(812, 8, 96, 26), PrefabSpawner.IsOpen ? "▶ Game Assets" : "+ Game Assets")) { var spx = UnityEngine.Object.FindFirstObjectByType<PrefabSpawner>(); if (spx != null) spx.ToggleOpen(!PrefabSpawner.IsOpen); }
+            if (GUI.Button(new Rect(812, 8, 96, 26), PrefabSpawner.IsOpen ? "▶ Game Assets" : "+ Game Assets")) { var spawner = UnityEngine.Object.FindFirstObjectByType<PrefabSpawner>(); if (spawner != null) spawner.ToggleOpen(!PrefabSpawner.IsOpen); }
             if (GUI.Button(new Rect(912, 8, 88, 26), _showColliders ? "Colliders: ON" : "Colliders: OFF")) { _showColliders = !_showColliders; if (_showColliders) _cachedColliders = FindObjectsByType<Collider>(FindObjectsSortMode.None).ToList(); }
             if (GUI.Button(new Rect(1004, 8, 72, 26), _is2DMode ? "View: 2D" : "View: 3D")) Toggle2DMode();
             if (GUI.Button(new Rect(1080, 8, 80, 26), "Clear Level")) ClearLevel();
@@ -1195,19 +1195,19 @@ namespace debugunlocker
             // frame.
             foreach (var c in target.GetComponentsInChildren<Collider>(true)) DestroyImmediate(c);
             // True when any body is non-kinematic. Such bodies need convex MeshColliders.
-            bool anyKinematic = target.GetComponentsInChildren<Rigidbody>(true).Any(rb => !rb.isKinematic);
-            int consCount = 0;
+            bool anyDynamic = target.GetComponentsInChildren<Rigidbody>(true).Any(rb => !rb.isKinematic);
+            int colliderCount = 0;
             foreach (var mf in target.GetComponentsInChildren<MeshFilter>(true))
             {
                 if (mf.sharedMesh == null) continue;
                 var mr = mf.GetComponent<MeshRenderer>(); if (mr != null && !mr.enabled) continue;
                 MeshCollider mc = mf.gameObject.AddComponent<MeshCollider>(); mc.sharedMesh = mf.sharedMesh;
-                mc.convex = anyKinematic; mc.isTrigger = false; consCount++;
+                mc.convex = anyDynamic; mc.isTrigger = false; colliderCount++;
             }
             // With no usable mesh, a unit box on the root is used instead, so the count is never
             // 0.
-            if (consCount == 0) { var bc = target.AddComponent<BoxCollider>(); bc.size = Vector3.one; consCount = 1; }
-            Physics.SyncTransforms(); return consCount;
+            if (colliderCount == 0) { var bc = target.AddComponent<BoxCollider>(); bc.size = Vector3.one; colliderCount = 1; }
+            Physics.SyncTransforms(); return colliderCount;
         }
 
         public static int RemoveAllCollision(GameObject target)

@@ -52,9 +52,9 @@ namespace debugunlocker
             }
 
             // 3. BIND KEYS
-            var isAsm = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "Unity.InputSystem");
-            var kbType = isAsm?.GetType("UnityEngine.InputSystem.Keyboard");
-            var keyType = isAsm?.GetType("UnityEngine.InputSystem.Controls.KeyControl");
+            var inputSys = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "Unity.InputSystem");
+            var kbType = inputSys?.GetType("UnityEngine.InputSystem.Keyboard");
+            var keyType = inputSys?.GetType("UnityEngine.InputSystem.Controls.KeyControl");
 
             _kbProp = kbType?.GetProperty("current", BindingFlags.Public | BindingFlags.Static);
             _f9Prop = kbType?.GetProperty("f9Key");
