@@ -905,7 +905,7 @@ namespace debugunlocker
         private float ExtractFloat(string json, string key, float fallback = 0f)
         {
             var m = Regex.Match(json, "\"" + key + "\"\\s*:\\s*([-0-9.eE+]+)");
-            var g = m.Success ? m.Groups.Cast<Group>().Skip(1).FirstOrDefault() : null;
+            var g = m.Success ? m.Groups[1] : null;
             return g != null && float.TryParse(g.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float r) ? r : fallback;
         }
 
@@ -965,7 +965,7 @@ namespace debugunlocker
             // stop it from killing.
             GameObject sp = new GameObject("SolidKillSpear"); sp.transform.position = f; sp.transform.localScale = new Vector3(1.4f, 2.6f, 1.4f);
             MeshFilter mf = sp.AddComponent<MeshFilter>(); mf.sharedMesh = CreateSpearMesh();
-            MeshRenderer mr = sp.AddComponent<MeshRenderer>(); MeshCollider mc = sp.AddComponent<MeshCollider>();
+            sp.AddComponent<MeshRenderer>(); MeshCollider mc = sp.AddComponent<MeshCollider>();
             mc.sharedMesh = mf.sharedMesh; mc.convex = true;
             ApplyColor(sp, new Color(1f, 0.18f, 0.12f)); RegisterSpawned(sp); SetWebbable(sp, false);
             Physics.SyncTransforms(); Plugin.SelectedObject = sp; _cachedColliders = FindObjectsByType<Collider>(FindObjectsSortMode.None).ToList();

@@ -85,8 +85,7 @@ namespace debugunlocker
             if (Pressed(kb, _f11Prop))
             {
                 // Destroys every active object named exactly "Door".
-                GameObject[] allObjs = UnityEngine.Object.FindObjectsByType<GameObject>(UnityEngine.FindObjectsSortMode.None);
-                foreach (var g in allObjs.Where(g => g.activeInHierarchy && g.name == "Door"))
+                foreach (var g in UnityEngine.Object.FindObjectsByType<GameObject>(UnityEngine.FindObjectsSortMode.None).Where(g => g.activeInHierarchy && g.name == "Door"))
                 {
                     UnityEngine.Object.Destroy(g);
                 }
@@ -320,9 +319,7 @@ namespace debugunlocker
         {
             _allPrefabs.Clear();
             HashSet<string> seen = new HashSet<string>();
-            GameObject[] loaded = Resources.FindObjectsOfTypeAll<GameObject>();
-
-            foreach (var p in loaded)
+            foreach (var p in Resources.FindObjectsOfTypeAll<GameObject>())
             {
                 if (p == null) continue;
                 // Skips this add-on's own vault and spawned instances so they aren't listed as
@@ -356,8 +353,7 @@ namespace debugunlocker
             string streamDir = Application.streamingAssetsPath;
             if (Directory.Exists(streamDir))
             {
-                string[] assetFiles = Directory.GetFiles(streamDir, "*.*", SearchOption.AllDirectories);
-                foreach (var file in assetFiles)
+                foreach (var file in Directory.GetFiles(streamDir, "*.*", SearchOption.AllDirectories))
                 {
                     // Files with these extensions are skipped; any other file is tried as a
                     // bundle, and a null assetBundle is ignored.
@@ -399,12 +395,10 @@ namespace debugunlocker
                     var loaded = UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName);
                     if (loaded.IsValid())
                     {
-                        GameObject[] roots = loaded.GetRootGameObjects();
-                        foreach (var root in roots)
+                        foreach (var root in loaded.GetRootGameObjects())
                         {
                             root.SetActive(false);
-                            MeshFilter[] meshes = root.GetComponentsInChildren<MeshFilter>(true);
-                            foreach (var mf in meshes)
+                            foreach (var mf in root.GetComponentsInChildren<MeshFilter>(true))
                             {
                                 GameObject src = mf.gameObject;
                                 // The mesh check runs first, so objects without a mesh don't use
