@@ -754,10 +754,9 @@ namespace debugunlocker
                         if (rawN.EndsWith("_Spawned")) rawN = rawN.Substring(0, rawN.Length - 8);
                         if (rawN.EndsWith("_Clone")) rawN = rawN.Substring(0, rawN.Length - 6);
                     }
-                    // These values are Unity PrimitiveType numbers: Sphere = 0, Cylinder = 2, Cube
-                    // = 3. Ramps and kill blocks are saved as cubes, with their shape kept by
-                    // rotation and scale.
-                    int shp = go.name.Contains("Cylinder") || go.name.Contains("Checkpoint") ? 2 : (go.name.Contains("Sphere") ? 0 : 3);
+                    // Ramps and kill blocks are saved as cubes, with their shape kept by rotation
+                    // and scale.
+                    int shp = (int)(go.name.Contains("Cylinder") || go.name.Contains("Checkpoint") ? PrimitiveType.Cylinder : (go.name.Contains("Sphere") ? PrimitiveType.Sphere : PrimitiveType.Cube));
 
                     Vector3 pos = go.transform.position; Quaternion rot = go.transform.rotation; Vector3 scl = go.transform.localScale;
                     // Scale baked into the mesh on resume counts in, so a loaded object gets its
@@ -836,7 +835,7 @@ namespace debugunlocker
                     string itemsSection = json.Substring(startIdx);
                     // Matches brace pairs with no nesting. This works because each item is a flat
                     // object and the search starts after "items".
-                    foreach (System.Text.RegularExpressions.Match m in Regex.Matches(itemsSection, @"\{[^{}]*\}"))
+                    foreach (Match m in Regex.Matches(itemsSection, @"\{[^{}]*\}"))
                     {
                         SavedMapItem item = JsonUtility.FromJson<SavedMapItem>(m.Value);
                         if (item == null || string.IsNullOrEmpty(item.name)) continue;

@@ -85,7 +85,7 @@ namespace debugunlocker
             if (Pressed(kb, _f11Prop))
             {
                 // Destroys every active object named exactly "Door".
-                foreach (var g in UnityEngine.Object.FindObjectsByType<GameObject>(UnityEngine.FindObjectsSortMode.None).Where(g => g.activeInHierarchy && g.name == "Door"))
+                foreach (var g in UnityEngine.Object.FindObjectsByType<GameObject>(FindObjectsSortMode.None).Where(g => g.activeInHierarchy && g.name == "Door"))
                 {
                     UnityEngine.Object.Destroy(g);
                 }
@@ -159,7 +159,7 @@ namespace debugunlocker
             // At root this lists the active root objects of the active scene; inside a group it
             // lists that group's active direct children.
             IEnumerable<GameObject> roots = _groupParent == null
-                ? UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects().Where(r => r.activeInHierarchy)
+                ? SceneManager.GetActiveScene().GetRootGameObjects().Where(r => r.activeInHierarchy)
                 : Enumerable.Range(0, _groupParent.childCount).Select(i => _groupParent.GetChild(i).gameObject).Where(c => c.activeInHierarchy);
 
             _groups = roots.OrderBy(g => g.name).ToList();
@@ -371,28 +371,28 @@ namespace debugunlocker
                 }
             }
 
-            string currentScene = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
-            int total = UnityEngine.SceneManagement.SceneManager.sceneCountInBuildSettings;
+            string currentScene = SceneManager.GetActiveScene().name;
+            int total = SceneManager.sceneCountInBuildSettings;
 
             foreach (var i in Enumerable.Range(0, total))
             {
-                string path = UnityEngine.SceneManagement.SceneUtility.GetScenePathByBuildIndex(i);
-                string sceneName = System.IO.Path.GetFileNameWithoutExtension(path);
+                string path = SceneUtility.GetScenePathByBuildIndex(i);
+                string sceneName = Path.GetFileNameWithoutExtension(path);
                 // Skips the current scene and any scene whose name contains Menu, Boot or Init.
                 if (string.IsNullOrEmpty(sceneName) || sceneName == currentScene) continue;
                 if (sceneName.IndexOf("Menu", StringComparison.OrdinalIgnoreCase) >= 0 ||
                     sceneName.IndexOf("Boot", StringComparison.OrdinalIgnoreCase) >= 0 ||
                     sceneName.IndexOf("Init", StringComparison.OrdinalIgnoreCase) >= 0) continue;
 
-                if (!UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName).isLoaded)
+                if (!SceneManager.GetSceneByName(sceneName).isLoaded)
                 {
                     // The counter uses the build index, so skipped scenes still advance it.
                     _status = $"Unpacking '{sceneName}' ({i + 1}/{total})...";
 
-                    var op = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(sceneName, UnityEngine.SceneManagement.LoadSceneMode.Additive);
+                    var op = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
                     if (op != null) while (!op.isDone) yield return null;
 
-                    var loaded = UnityEngine.SceneManagement.SceneManager.GetSceneByName(sceneName);
+                    var loaded = SceneManager.GetSceneByName(sceneName);
                     if (loaded.IsValid())
                     {
                         foreach (var root in loaded.GetRootGameObjects())
@@ -413,7 +413,7 @@ namespace debugunlocker
                             }
                         }
 
-                        AsyncOperation unloadOp = UnityEngine.SceneManagement.SceneManager.UnloadSceneAsync(loaded);
+                        AsyncOperation unloadOp = SceneManager.UnloadSceneAsync(loaded);
                         if (unloadOp != null) while (!unloadOp.isDone) yield return null;
                     }
                 }
